@@ -1,7 +1,6 @@
 using UnityEngine;
 using GooglePlayGames;
 using UnityEngine.SocialPlatforms;
-using ForestHunter;
 
 public class GameCenterControl : SingletonMonoBehaviour<GameCenterControl> {
 

@@ -352,11 +352,11 @@ public class GameControl : MonoBehaviour {
 
 	//ラウンド数にあわせた背景情報を作成する
 	private void setBackgroundImage(){
-		// backGround must hold at least layer_cnt entries; layer cnt is LAYER.BACK_GROUND + cnt.
+		// backGround must hold at least layer_cnt entries; layer cnt is LAYER.LAYER0 + cnt.
 		int layer_cnt = image_control.getBGLayerCount(data_control.story.bg_id);
 		for (int cnt = 0; cnt < layer_cnt; cnt++ )
 		{
-			backGround[cnt].GetComponent<SpriteRenderer>().sprite = image_control.getBGLayer(data_control.story.bg_id, LAYER.BACK_GROUND + cnt);
+			backGround[cnt].GetComponent<SpriteRenderer>().sprite = image_control.getBGLayer(data_control.story.bg_id, LAYER.LAYER0 + cnt);
 			backGround[cnt].GetComponent<SpriteRenderer>().color = new Color(data_control.story.back[cnt].light, data_control.story.back[cnt].light, data_control.story.back[cnt].light, data_control.story.back[cnt].alpha);
 			backGround[cnt].SetActive(true);
 		}

@@ -56,6 +56,47 @@ public enum LAYER{
 	LAYER4,
 }
 
+// 場面区分
+public enum STORY_STATUS{
+	NONE = -1,
+	TITLE = 0,		// タイトル
+	OPENING,		// オープニング
+	START,			// ストーリー
+	PLAY,			// ゲーム中
+	CLEAR,			// クリア
+	ENDING,			// エンディング
+	TOTAL,			// 最終結果
+}
+
+// セーブデータ
+public enum SAVE_DATA{
+	CLEAR = 0,		// クリアデータ
+	LOG,			// ログデータ
+}
+
+// BGM
+public enum SOUND_BGM{
+	NONE = -1,
+	OPENING = 0,
+	STORY1,
+	GAME,
+	ENDING,
+}
+
+// 効果音
+public enum SOUND_SE{
+	NONE = -1,
+	TOTAL = 0,
+	PIECE_OK,
+	PIECE_NG,
+	WALK,
+}
+
+// ボイス
+public enum SOUND_VOICE{
+	NONE = -1,
+}
+
 /// <summary>
 /// Handler shapes for IDispatcher: with or without CEvent data.
 /// </summary>

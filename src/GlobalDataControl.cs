@@ -412,9 +412,9 @@ public class GlobalDataControl : MonoBehaviour
         loadSceneName = string.Empty;
         loadSceneStatus = STORY_STATUS.NONE;
 
-        // BG01 is the fallback so the option panel always has a background before any story data
+        // DEFAULT is the fallback so the option panel always has a background before any story data
         // is set.
-        BACKGROUND bg = story.bg_id == BACKGROUND.NONE ? BACKGROUND.BG01 : story.bg_id;
+        BACKGROUND bg = story.bg_id == BACKGROUND.NONE ? BACKGROUND.DEFAULT : story.bg_id;
         option_control.setOptionActive(!test, bg);
     }
 

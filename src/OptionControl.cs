@@ -280,7 +280,7 @@ public class OptionControl : SingletonMonoBehaviour<OptionControl>
             gameCLabel.SetActive(true);
             gameCButton.SetActive(true);
             gameCStatus.SetActive(true);
-            if (GameCenterControl.Instance.IsStatus == GameCenterControl.STATUS.CONNECTING) {
+            if (GameCenterControl.Instance.IsStatus == GameCenterControl.STATUS.CONNECT) {
                 // Disabled while connecting so login can't be started twice.
                 gameCButton.GetComponent<ButtonControl>().disable(true);
                 gameCStatus.GetComponent<TextMesh>().text = "Connect...";
