@@ -13,19 +13,20 @@ public static class Program
 		string line;
 		while (!player.Quit && (line = Console.ReadLine()) != null)
 		{
-			string[] command = line.Trim().Split(new[] { ' ' }, 2);
+			string[] command = (line.Trim() + " ").Split(new[] { ' ' }, 2);
+			string argument = command[1].Trim();
 			try
 			{
 				switch (command[0])
 				{
-					case "tap": player.Tap(command[1]); break;
-					case "drag": player.Drag(command[1]); break;
-					case "wait": player.Wait(float.Parse(command[1], CultureInfo.InvariantCulture)); break;
+					case "tap": player.Tap(argument); break;
+					case "drag": player.Drag(argument); break;
+					case "wait": player.Wait(float.Parse(argument, CultureInfo.InvariantCulture)); break;
 					case "quit": return;
 					default: Console.WriteLine("commands: tap NAME, drag NAME, wait SECONDS, quit"); continue;
 				}
 			}
-			catch (ArgumentException e)
+			catch (Exception e) when (e is ArgumentException || e is FormatException)
 			{
 				Console.WriteLine(e.Message);
 				continue;

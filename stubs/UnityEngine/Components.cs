@@ -73,7 +73,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public float duration = 1f;
+		const float duration = 1f;
 		float started = float.NegativeInfinity;
 
 		public void Play() { started = Engine.time; }
@@ -82,7 +82,7 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length = 1f;
+		internal float length = 1f;
 	}
 
 	public class AudioSource : Behaviour
