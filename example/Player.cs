@@ -1,7 +1,6 @@
 // The Unity player's part: starts a scene, runs the frames, takes taps and drags on named
 // objects and prints the screen. The tests drive the game through the same class.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;

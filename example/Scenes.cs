@@ -1,7 +1,6 @@
 // The scenes and prefabs that the Unity editor would hold, built in code with the objects, names,
 // tags, components and fields that the scripts look up. Art and sound are blank placeholders
 // named after what they stand for.
-using System;
 using System.Linq;
 using UnityEngine;
 

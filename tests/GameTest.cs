@@ -2,7 +2,6 @@
 // and [java] lines), the player, and short ways through the story screens and stages.
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
