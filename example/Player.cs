@@ -24,7 +24,8 @@ public class Player
 	// Press and release on the object, then 1 s of frames.
 	public void Tap(string name)
 	{
-		Engine.Press(Find(name), Pointer(Find(name)));
+		GameObject target = Find(name);
+		Engine.Press(target, Pointer(target));
 		Engine.Frame();
 		Engine.Release();
 		Wait(1f);
@@ -33,8 +34,9 @@ public class Player
 	// Press on the object, move the pointer up, release, then 1 s of frames.
 	public void Drag(string name)
 	{
-		Vector3 pointer = Pointer(Find(name));
-		Engine.Press(Find(name), pointer);
+		GameObject target = Find(name);
+		Vector3 pointer = Pointer(target);
+		Engine.Press(target, pointer);
 		for (int i = 1; i <= 3; i++)
 		{
 			Engine.Frame();
@@ -52,8 +54,8 @@ public class Player
 	// An active object that takes a tap, by name or by the end of its path; the newest wins.
 	public static GameObject Find(string name)
 	{
-		GameObject found = Engine.Active().LastOrDefault(go => go.GetComponent<Collider2D>() != null
-			&& (Path(go) == name || Path(go).EndsWith("/" + name)));
+		GameObject found = Engine.Active().Where(go => go.GetComponent<Collider2D>() != null)
+			.LastOrDefault(go => ("/" + Path(go)).EndsWith("/" + name));
 		if (found == null) throw new ArgumentException("nothing to tap: " + name);
 		return found;
 	}
