@@ -111,10 +111,11 @@ namespace UnityEngine
 		internal static GameObject Clone(GameObject original)
 		{
 			var map = new Dictionary<object, object>();
+			GameObject copy;
 			building++;
 			try
 			{
-				GameObject copy = CloneTree(original, null, map);
+				copy = CloneTree(original, null, map);
 				foreach (KeyValuePair<object, object> pair in map.ToArray())
 				{
 					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
@@ -122,8 +123,8 @@ namespace UnityEngine
 				copy.name = original.name + "(Clone)";
 			}
 			finally { building--; }
-			AwakeTree((GameObject)map[original]);
-			return (GameObject)map[original];
+			AwakeTree(copy);
+			return copy;
 		}
 
 		static GameObject CloneTree(GameObject original, Transform parent, Dictionary<object, object> map)
@@ -273,9 +274,9 @@ namespace UnityEngine
 
 		static void Ended(Component c)
 		{
-			MonoBehaviour b = c as MonoBehaviour;
 			routines.RemoveAll(r => r.owner == (object)c);
-			if (b != null && b.awoken) Send(b, "OnDestroy");
+			// c is already destroyed, so it compares equal to null: test its type, not == null.
+			if (c is MonoBehaviour b && b.awoken) Send(b, "OnDestroy");
 		}
 
 		static void SendAll(GameObject go, string message)
@@ -285,7 +286,7 @@ namespace UnityEngine
 
 		static void Send(MonoBehaviour b, string message)
 		{
-			MethodInfo m = Method(b.GetType(), message, 0);
+			MethodInfo m = Method(b.GetType(), message);
 			if (m != null) Invoke(m, b);
 		}
 
@@ -296,15 +297,15 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
 		}
 
-		// The most derived method of that name, public or not, as Unity finds its messages.
-		internal static MethodInfo Method(Type type, string name, int parameters)
+		// The most derived method of that name with no parameters, public or not, as Unity finds its messages.
+		internal static MethodInfo Method(Type type, string name)
 		{
 			string key = type.FullName + "." + name;
 			if (methods.TryGetValue(key, out MethodInfo found)) return found;
 			for (Type t = type; found == null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameters);
+					.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
 			}
 			return methods[key] = found;
 		}

@@ -68,7 +68,7 @@ namespace UnityEngine
 
 		public void StartCoroutine(string methodName)
 		{
-			StartCoroutine((IEnumerator)Engine.Invoke(Engine.Method(GetType(), methodName, 0), this));
+			StartCoroutine((IEnumerator)Engine.Invoke(Engine.Method(GetType(), methodName), this));
 		}
 	}
 
