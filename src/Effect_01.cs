@@ -56,9 +56,8 @@ public class Effect_01 : MonoBehaviour {
 				transform.localScale = Vector3.Lerp(scale_min, scale_max, step_timer/step_interval);
 
 				if(step_timer > step_interval_col){
-					// Fading starts after step_interval_col but divides by step_interval minus it,
-					// so with 0.35 and 0.15 it reaches col_end at 0.2s and Lerp holds it there.
-					color_control.color = Color.Lerp(col_start, col_end, step_timer/(step_interval - step_interval_col));
+					// Fades from col_start after step_interval_col to col_end at step_interval.
+					color_control.color = Color.Lerp(col_start, col_end, (step_timer - step_interval_col)/(step_interval - step_interval_col));
 				}
 				Vector3 rotate = transform.rotation.eulerAngles;
 				rotate.z += rotation;

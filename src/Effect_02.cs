@@ -101,7 +101,7 @@ public class Effect_02 : MonoBehaviour {
 					text_control.characterSize = Mathf.Lerp(size_min, size_max, step_timer / step_interval);
 
 					if (step_timer > step_interval_col) {
-						color_control.color = Color.Lerp(col_start, col_end, step_timer / (step_interval - step_interval_col));
+						color_control.color = Color.Lerp(col_start, col_end, (step_timer - step_interval_col) / (step_interval - step_interval_col));
 					}
 				}
 				break;
@@ -145,13 +145,17 @@ public class Effect_02 : MonoBehaviour {
 	//色コントロール
 	public void setColor(Color min, Color max, float alpha_min = -1, float alpha_max = -1) {
 		// A negative alpha argument keeps the alpha already in col_start or col_end. Otherwise the
-		// alpha of the passed color is used as it is.
+		// argument becomes the alpha.
 		if (alpha_min < 0f) {
 			min.a = col_start.a;
+		} else {
+			min.a = alpha_min;
 		}
 
 		if (alpha_max < 0f) {
 			max.a = col_end.a;
+		} else {
+			max.a = alpha_max;
 		}
 
 		col_start = min;

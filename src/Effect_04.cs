@@ -35,8 +35,8 @@ public class Effect_04 : MonoBehaviour {
 	void Start () {
 		sprite = GetComponent<SpriteRenderer>();
 		step_timer = 0f;
-		// Kept disabled so Update does not run until startFadeOut.
-		enabled = false;
+		// Kept disabled so Update does not run until startFadeOut, unless it was already called.
+		enabled = is_trigger;
 	}
 	
 	// Update is called once per frame

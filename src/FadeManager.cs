@@ -146,12 +146,12 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager> {
 			yield return 0;
 		}
 		// フェード終了
-		gameObject.SetActive(false);
 		if(isOrder){
 			//フェード中断命令
 			isOrder=false;
 			yield break;
 		}
+		gameObject.SetActive(false);
 		isFading = false;
 		isFadingFull = false;
 	}

@@ -884,12 +884,13 @@ public class GlobalDataControl : MonoBehaviour
         object obj = null;
         try
         {
-            FileStream fs = new FileStream(getFilePath(fileno), FileMode.Open, FileAccess.Read);
-            BinaryFormatter bf = new BinaryFormatter();
-            bf.Binder = new SaveDataBinder();
-            obj = bf.Deserialize(fs);
-            // The stream is not closed when Deserialize throws.
-            fs.Close();
+            using (FileStream fs = new FileStream(getFilePath(fileno), FileMode.Open, FileAccess.Read))
+            {
+                BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new SaveDataBinder();
+                obj = bf.Deserialize(fs);
+                fs.Close();
+            }
         }
         catch
         {
@@ -904,10 +905,12 @@ public class GlobalDataControl : MonoBehaviour
         try
         {
             // FileMode.Create truncates, so a failure mid-write can leave a partial file.
-            var fs = new FileStream(getFilePath(fileno), FileMode.Create, FileAccess.Write);
-            var bf = new BinaryFormatter();
-            bf.Serialize(fs, obj);
-            fs.Close();
+            using (var fs = new FileStream(getFilePath(fileno), FileMode.Create, FileAccess.Write))
+            {
+                var bf = new BinaryFormatter();
+                bf.Serialize(fs, obj);
+                fs.Close();
+            }
         }
         catch
         {

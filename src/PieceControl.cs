@@ -88,7 +88,7 @@ public class PieceControl : MonoBehaviour {
         // ステップ開始
         if (step == STEP.IDLE && is_trigger) {
             // ドラッグ開始
-            step = STEP.DRAGING;
+            next_step = STEP.DRAGING;
         }
         bool isOk = false;
 
@@ -212,10 +212,10 @@ public class PieceControl : MonoBehaviour {
                 snap_scale_st = transform.localScale.x * snap_scale;
                 transform.localScale = new Vector3(snap_scale_st, snap_scale_st, 1);
                 this.GetComponent<SpriteRenderer>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
-            }else{
+            }else if (is_ok_piece()){
                 // Shrinks from snap_scale_st to 0.01 by horizontal progress: start gap 4, moved 1
                 // gives t 0.25, so scale 2 becomes 1.5025. A target with the same x as the start
-                // leaves the scale unchanged.
+                // leaves the scale unchanged, and so does a wrong piece.
                 Vector3 target_diff = snap_target - start_position;
                 Vector3 now_diff = now_pos - start_position;
                 float target = Mathf.Abs(target_diff.x);

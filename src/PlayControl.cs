@@ -186,7 +186,7 @@ public class PlayControl : MonoBehaviour {
 	}
 
 	private void setTouchEffect(){
-		// mousePos is the world position of the accepted tap, or zero if the tap was refused.
+		// mousePos is the world position of the accepted tap; a refused press leaves it.
 		GameObject	efe01_obj = Object.Instantiate (effe01_prefab) as GameObject;
 		Effect_01	effe01 = efe01_obj.GetComponent<Effect_01>();
 		effe01.startPointer (mousePos.x, mousePos.y);
@@ -219,7 +219,7 @@ public class PlayControl : MonoBehaviour {
 	
 	public bool setButtonTrigger(BUTTON id, Vector3 pos){
 		bool	triggerOK = setButtonTrigger (id);
-		mousePos = (triggerOK)? unproject_mouse_position (pos): Vector3.zero;
+		mousePos = (triggerOK)? unproject_mouse_position (pos): mousePos;
 		return triggerOK;
 	}
 	

@@ -51,6 +51,27 @@ public class GameTests : GameTest
 		Vector3 shine = ((Effect_03)UnityEngine.Object.FindObjectOfType(typeof(Effect_03))).transform.position;
 		Vector3 target = GameObject.Find("rnd" + targets[2]).transform.position;
 		Assert.Equal(new[] { target.x, target.y }, new[] { shine.x, shine.y });
+
+		// A wrong piece keeps its size, even on its way to a finish point away from its start.
+		GameObject wrong = GameObject.Find("rnd" + Data.story.item.First(item => !targets.Contains(item.id)).id);
+		Vector3 scale = wrong.transform.localScale;
+		wrong.GetComponent<PieceControl>().finished_position = GameObject.Find("srh" + targets[2]).transform.position;
+		player.Drag(wrong.name);
+		Assert.Equal(scale, wrong.transform.localScale);
+
+		// The penalty label of the next fifth miss fades over the end of its flight instead of
+		// jumping to its last colour.
+		for (int i = 0; i < 3; i++) player.Tap("background");
+		Engine.Press(Player.Find("background"), Vector3.zero);
+		Engine.Release();
+		float[] alphas = new float[40];
+		for (int i = 0; i < alphas.Length; i++)
+		{
+			Engine.Frame();
+			Effect_02 label = (Effect_02)UnityEngine.Object.FindObjectOfType(typeof(Effect_02));
+			if (label != null) alphas[i] = label.GetComponent<ShaderWithZ>().color.a;
+		}
+		Assert.Contains(alphas, alpha => alpha > 0.4f && alpha < 0.9f);
 	}
 
 	[Fact]
@@ -62,6 +83,12 @@ public class GameTests : GameTest
 		Assert.Equal(2, Data.story.round_now);
 		Assert.Contains("PlayController/srh" + Data.story.search_list[1][0], Screen);
 		Assert.DoesNotContain("Total(Clone)", Screen);
+
+		// A silhouette told to fade out before its first frame still fades out.
+		SpriteRenderer silhouette = new GameObject("silhouette").AddComponent<SpriteRenderer>();
+		silhouette.gameObject.AddComponent<Effect_04>().startFadeOut();
+		player.Wait(1.5f);
+		Assert.Equal(0f, silhouette.color.a);
 
 		ClearStage();
 		string screen = Screen;
@@ -269,6 +296,16 @@ public class GameTests : GameTest
 		Assert.DoesNotContain("OptionController", Screen);
 		Assert.Contains("BGM: bgm_story1", Screen);
 		Assert.Equal(0.4f, sound.volume.BGM);
+
+		// A fade asked for while the last one still fades in takes over from it.
+		Engine.Press(Player.Find("optionButton"), Vector3.zero);
+		Engine.Release();
+		while (!FadeManager.Instance.is_Fading) Engine.Frame();
+		while (FadeManager.Instance.is_Fading) Engine.Frame();
+		Assert.True(Data.viewOption());
+		player.Wait(1);
+		Assert.DoesNotContain("OptionController", Screen);
+		Assert.False(FadeManager.Instance.is_Fading);
 	}
 
 	[Fact]
