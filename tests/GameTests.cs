@@ -59,8 +59,8 @@ public class GameTests : GameTest
 		player.Drag(wrong.name);
 		Assert.Equal(scale, wrong.transform.localScale);
 
-		// The penalty label of the next fifth miss fades over the end of its flight instead of
-		// jumping to its last colour.
+		// That was the first miss; the fifth shows a penalty label, which fades over the end of
+		// its flight instead of jumping to its last colour.
 		for (int i = 0; i < 3; i++) player.Tap("background");
 		Engine.Press(Player.Find("background"), Vector3.zero);
 		Engine.Release();
@@ -300,8 +300,8 @@ public class GameTests : GameTest
 		// A fade asked for while the last one still fades in takes over from it.
 		Engine.Press(Player.Find("optionButton"), Vector3.zero);
 		Engine.Release();
-		while (!FadeManager.Instance.is_Fading) Engine.Frame();
-		while (FadeManager.Instance.is_Fading) Engine.Frame();
+		for (int i = 0; i < 30 && !FadeManager.Instance.is_Fading; i++) Engine.Frame();
+		for (int i = 0; i < 30 && FadeManager.Instance.is_Fading; i++) Engine.Frame();
 		Assert.True(Data.viewOption());
 		player.Wait(1);
 		Assert.DoesNotContain("OptionController", Screen);
