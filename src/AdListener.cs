@@ -53,15 +53,15 @@ public class AdListener : MonoBehaviour {
 		
 		if(addata.error == null){
 			string pagedata = addata.text;
-			string[] parcedata = pagedata.Split(',');
+			string[] parsedata = pagedata.Split(',');
 			
-			if(parcedata[0] == "true"){
-				WWW tmpadbannerurl = new WWW(parcedata[1]);        
-				yield return tmpadbannerurl;
-				if(tmpadbannerurl.error == null){
-					renderer_control.material.mainTexture = tmpadbannerurl.texture;
+			if(parsedata[0] == "true"){
+				WWW bannerdata = new WWW(parsedata[1]);        
+				yield return bannerdata;
+				if(bannerdata.error == null){
+					renderer_control.material.mainTexture = bannerdata.texture;
 					gameObject.AddComponent<BoxCollider2D>();
-					MyAdurl = parcedata[2];
+					MyAdurl = parsedata[2];
 					mybannerview = true;
 					
 					renderer_control.enabled = true;

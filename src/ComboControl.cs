@@ -31,33 +31,33 @@ public class ComboControl : MonoBehaviour {
 
     private void pointCountUp() {
         int op = ( targetNum > currentNum ) ? 1 : -1;
-        int test = ( targetNum - currentNum ) * op;
+        int diff = ( targetNum - currentNum ) * op;
 
-        if( test >= 1000 )
+        if( diff >= 1000 )
         {
             currentNum += 600 * op;
         }
-        else if( test >= 500 )
+        else if( diff >= 500 )
         {
             currentNum += 300 * op;
         }
-        else if( test >= 200 )
+        else if( diff >= 200 )
         {
             currentNum += 120 * op;
         }
-        else if( test >= 100 )
+        else if( diff >= 100 )
         {
             currentNum += 60 * op;
         }
-        else if( test >= 50 )
+        else if( diff >= 50 )
         {
             currentNum += 30 * op;
         }
-        else if( test >= 20 )
+        else if( diff >= 20 )
         {
             currentNum += 12 * op;
         }
-        else if( test >= 10 )
+        else if( diff >= 10 )
         {
             currentNum += 6 * op;
         }

@@ -14,7 +14,7 @@ public class DataLoadManager : MonoBehaviour {
 	ImageControl image_control;														//画像管理
 	GlobalDataControl.STORY_DATA story;												//データ管理用
 	GlobalDataControl.GAME_INIT game;												//データ管理用
-	char[] spliter = {','};															//エスケープ文字
+	char[] splitter = {','};															//エスケープ文字
 	/// <summary>
 	/// Set once in Awake from game.pieceAll, so every array is shuffled with the same number of
 	/// random swaps whatever its length.
@@ -71,7 +71,7 @@ public class DataLoadManager : MonoBehaviour {
 	T[] explode<T>(string str) {
 		// Split keeps empty entries, so "1,,2" yields three pieces and an empty string yields one
 		// empty piece. For int or float that empty piece makes Parse throw.
-		string[] seps = str.Split(spliter);
+		string[] seps = str.Split(splitter);
 		T[] pieces = new T [seps.Length];
 		for (int i=0;i<seps.Length;i++) {
 			Type t = typeof(T);
@@ -108,7 +108,7 @@ public class DataLoadManager : MonoBehaviour {
 
 	//=========================
 	// ◆ゲームデータ読み込み
-	// @ondification 2014.08.13
+	// @modification 2014.08.13
 	// @arg {global}
 	//=========================
 	public void loadGameData(){
@@ -183,7 +183,7 @@ public class DataLoadManager : MonoBehaviour {
 	}
 
 	//=========================
-	// @ondification 2014.01.21
+	// @modification 2014.01.21
 	// ◆ストーリーデータ読み込み
 	// @arg {global}
 	//=========================
@@ -224,7 +224,7 @@ public class DataLoadManager : MonoBehaviour {
 		//EDに持ち越すアイテム
 		story.get_list = new int[game.rankAll][];
 		for (int i=0;i<game.rankAll;i++) {
-			string[] str = xmlNode.SelectSingleNode("itemRank/rank[@id='"+(i+1).ToString()+"']").InnerText.Split(spliter);
+			string[] str = xmlNode.SelectSingleNode("itemRank/rank[@id='"+(i+1).ToString()+"']").InnerText.Split(splitter);
 			story.get_list[i] = new int[str.Length];
 			for (int q=0;q<str.Length;q++) {
 				story.get_list[i][q]=int.Parse(str[q]);
@@ -236,12 +236,12 @@ public class DataLoadManager : MonoBehaviour {
 		story.back = new GlobalDataControl.STORY_ITEM[nodes.Count];
 		int count=0;
 		foreach (XmlNode node in nodes) {
-			float[] piecies = explode<float>(node.InnerText);
+			float[] pieces = explode<float>(node.InnerText);
 			story.back[count]=new GlobalDataControl.STORY_ITEM();
 			story.back[count].id=int.Parse( ((XmlElement)node).GetAttribute("id"));
 			// Each layer needs at least two comma-separated floats: light first, then alpha.
-			story.back[count].light=piecies[0];
-			story.back[count].alpha=piecies[1];
+			story.back[count].light=pieces[0];
+			story.back[count].alpha=pieces[1];
 			count++;
 		}
 		//時間と場所
@@ -430,7 +430,7 @@ public class DataLoadManager : MonoBehaviour {
 	}
 	
 	//=========================
-	// @ondification 2014.01.28
+	// @modification 2014.01.28
 	// ◆オープニングデータ読み込み
 	// @arg {global}
 	//=========================
@@ -469,7 +469,7 @@ public class DataLoadManager : MonoBehaviour {
 			story.mess[count].ms_id 		= (CHARACTER)(int.Parse(node.SelectSingleNode("msId").InnerText));
 			// Unlike the story loader, this splits mess directly and skips the explode path. For
 			// strings the result is the same.
-			story.mess[count].text 	        = node.SelectSingleNode("mess").InnerText.Split(spliter);
+			story.mess[count].text 	        = node.SelectSingleNode("mess").InnerText.Split(splitter);
 			XmlNodeList imgList=node.SelectNodes("othImg");
 			if (imgList != null && imgList.Count > 0){
 				foreach (XmlNode img in imgList) {
@@ -503,7 +503,7 @@ public class DataLoadManager : MonoBehaviour {
 	}
 
 	//=========================
-	// @ondification 2014.06.26
+	// @modification 2014.06.26
 	// ◆EDデータ読み込み
 	// @arg {global}
 	//=========================
@@ -559,7 +559,7 @@ public class DataLoadManager : MonoBehaviour {
 			story.mess[count].face_sub_id 	= (FACE)(int.Parse(node.SelectSingleNode("faceNoSub").InnerText));
 			story.mess[count].direction 	= node.SelectSingleNode("dirFlag").InnerText=="1"?true:false;
 			story.mess[count].ms_id 		= (CHARACTER)(int.Parse(node.SelectSingleNode("msId").InnerText));
-			story.mess[count].text 	        = node.SelectSingleNode("mess").InnerText.Split(spliter);
+			story.mess[count].text 	        = node.SelectSingleNode("mess").InnerText.Split(splitter);
 			XmlNodeList imgList=node.SelectNodes("othImg");
 			if (imgList != null && imgList.Count > 0){
 				foreach (XmlNode img in imgList) {

@@ -53,7 +53,7 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager> {
 		mymaterial.color = new Color( 0,0,0,fadeAlpha);
 	}
 	//=========================
-	// @ondification 2014.10.30
+	// @modification 2014.10.30
 	// ◆クワッドのサイズを合わせる
 	// @arg
 	//=========================

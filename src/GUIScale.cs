@@ -6,9 +6,9 @@ using UnityEngine;
 public class GUIScale {
 	private float disp_w = 640;
 	private float disp_h = 1136;
-	private float scle_w;
-	private float scle_h;
-	private float scle_b;
+	private float scale_w;
+	private float scale_h;
+	private float scale_b;
 
 	public GUIScale(){
 		calcScale();
@@ -26,7 +26,7 @@ public class GUIScale {
 	/// </summary>
 	public GUIScale(bool width, float value){
 		value = (value > 0)? value : ((width)? disp_w : disp_h);
-		scle_b = (width)? Screen.width/value : Screen.height/value;
+		scale_b = (width)? Screen.width/value : Screen.height/value;
 	}
 
 	public float displayWidth{
@@ -38,20 +38,20 @@ public class GUIScale {
 	}
 
 	public float scaleWidth{
-		get{ return scle_w; }
+		get{ return scale_w; }
 	}
 
 	public float scaleHeight{
-		get{ return scle_h; }
+		get{ return scale_h; }
 	}
 
 	public float scaleBase{
-		get{ return scle_b; }
+		get{ return scale_b; }
 	}
 
 	private void calcScale(){
-		scle_w = Screen.width/disp_w;
-		scle_h = Screen.height/disp_h;
+		scale_w = Screen.width/disp_w;
+		scale_h = Screen.height/disp_h;
 	}
 }
 

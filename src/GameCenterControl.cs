@@ -153,13 +153,13 @@ public class GameCenterControl : SingletonMonoBehaviour<GameCenterControl> {
 	}
 
 	/// <summary>スコア送信</summary>
-	public void SendScore(int score, string leaderborardId)
+	public void SendScore(int score, string leaderboardId)
 	{
-		if (!loginflag || leaderborardId == string.Empty) return;
+		if (!loginflag || leaderboardId == string.Empty) return;
 	}
 
 	/// <summary>実績表示</summary>
-	public void ShowAchivement()
+	public void ShowAchievement()
 	{
 		if(!loginflag) return;
 
@@ -172,8 +172,8 @@ public class GameCenterControl : SingletonMonoBehaviour<GameCenterControl> {
 		if(!loginflag) return;
 	}
 
-	public void ShowScoreRanking(string leaderborardId)
+	public void ShowScoreRanking(string leaderboardId)
 	{
-		if (!loginflag || leaderborardId == string.Empty) return;
+		if (!loginflag || leaderboardId == string.Empty) return;
 	}
 }

@@ -396,11 +396,11 @@ public class GlobalDataControl : MonoBehaviour
     public void loadCallBack()
     {
         // Read before any change; the panel is then set to the opposite state.
-        bool test = option_control.getOptionActive();
+        bool optionActive = option_control.getOptionActive();
         if (loadSceneName == string.Empty || Application.loadedLevelName == loadSceneName)
         {
             // sceneCallBack must have been set through setSceneCallBack, or this call throws.
-            sceneCallBack(test);
+            sceneCallBack(optionActive);
         }
         else
         {
@@ -415,7 +415,7 @@ public class GlobalDataControl : MonoBehaviour
         // DEFAULT is the fallback so the option panel always has a background before any story data
         // is set.
         BACKGROUND bg = story.bg_id == BACKGROUND.NONE ? BACKGROUND.DEFAULT : story.bg_id;
-        option_control.setOptionActive(!test, bg);
+        option_control.setOptionActive(!optionActive, bg);
     }
 
     public void setSceneCallBack(SceneCallBack func)
@@ -591,7 +591,7 @@ public class GlobalDataControl : MonoBehaviour
     /// <summary>
     /// Null and empty IDs are skipped, so the array can be shorter than the configured lists.
     /// </summary>
-    public string[] getAchiecementIds()
+    public string[] getAchievementIds()
     {
         List<string> list = new List<string>();
         // シーンクリア
@@ -628,13 +628,13 @@ public class GlobalDataControl : MonoBehaviour
         saveData.nextno = story.nextno[rank_control.getRankToInt(story.story_now) - 1];
         saveData.endno = story.endno[rank_control.getRankToInt(story.story_now) - 1];
 
-        int setign_endno = 0;
+        int setting_endno = 0;
         // nextno below 1 together with an ending of 1 or more marks the end of the story; records
         // are updated only then.
         if (saveData.nextno < 1 && saveData.endno >= 1)
         {
             // ストーリー完了
-            setign_endno = saveData.endno;
+            setting_endno = saveData.endno;
 
             // セーブデータの保存
             saveData.storyfinal = true;
@@ -690,7 +690,7 @@ public class GlobalDataControl : MonoBehaviour
         }
 
         // Sent before the file write, so achievements go out even if saving fails.
-        setAchievement(setign_endno);
+        setAchievement(setting_endno);
 
         // The save result is ignored; a failed write leaves the previous file.
         saveToBinaryFile(createSaveData(), SAVE_DATA.CLEAR);
@@ -763,7 +763,7 @@ public class GlobalDataControl : MonoBehaviour
             int[] rank = new int[saveData.scene.Length];        // ランク
             int[] point = new int[saveData.scene.Length];       // 得点
             int[] combo = new int[saveData.scene.Length];       // コンボ数
-            int[] comobmax = new int[saveData.scene.Length];    // コンボ継続数
+            int[] combomax = new int[saveData.scene.Length];    // コンボ継続数
             float[] time = new float[saveData.scene.Length];    // クリアタイム
             long[] date = new long[saveData.scene.Length];      // クリア日時
             for (int i = 0; i < saveData.scene.Length; i++)
@@ -772,7 +772,7 @@ public class GlobalDataControl : MonoBehaviour
                 rank[i] = saveData.scene[i].rank;
                 point[i] = saveData.scene[i].point;
                 combo[i] = saveData.scene[i].combo;
-                comobmax[i] = saveData.scene[i].combomax;
+                combomax[i] = saveData.scene[i].combomax;
                 time[i] = saveData.scene[i].time;
                 date[i] = saveData.scene[i].date;
             }
@@ -780,7 +780,7 @@ public class GlobalDataControl : MonoBehaviour
             obj[1] = rank;
             obj[2] = point;
             obj[3] = combo;
-            obj[4] = comobmax;
+            obj[4] = combomax;
             obj[5] = time;
             obj[6] = date;
         }
@@ -832,7 +832,7 @@ public class GlobalDataControl : MonoBehaviour
         int[] rank = (int[])setobj[1];        // ランク
         int[] point = (int[])setobj[2];       // 得点
         int[] combo = (int[])setobj[3];       // コンボ数
-        int[] comobmax = (int[])setobj[4];    // コンボ継続数
+        int[] combomax = (int[])setobj[4];    // コンボ継続数
         float[] time = (float[])setobj[5];    // クリアタイム
         long[] date = (long[])setobj[6];      // クリア日時
 
@@ -847,7 +847,7 @@ public class GlobalDataControl : MonoBehaviour
                 saveData.scene[i].rank = rank[i];
                 saveData.scene[i].point = point[i];
                 saveData.scene[i].combo = combo[i];
-                saveData.scene[i].combomax = comobmax[i];
+                saveData.scene[i].combomax = combomax[i];
                 saveData.scene[i].time = time[i];
                 saveData.scene[i].date = date[i];
             }

@@ -44,7 +44,7 @@ public class LoadControl : MonoBehaviour {
 		//GameCenterの倉庫にログインをする
 		Instantiate(GameCentCtrl_prefab);
 		// The singleton is read right after instantiating its prefab.
-		SingletonMonoBehaviour<GameCenterControl>.Instance.Login(true, data_control.getAchiecementIds());
+		SingletonMonoBehaviour<GameCenterControl>.Instance.Login(true, data_control.getAchievementIds());
 
 		is_finish = true;//PlayerPrefsくんのみ対応
 		data_control.changeNextScene();//PlayerPrefsくんのみ対応

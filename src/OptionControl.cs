@@ -167,7 +167,7 @@ public class OptionControl : SingletonMonoBehaviour<OptionControl>
                 // NO, which just close the window.
                 openSmallWindow(is_trigger, "ネットワークに接続されていません", string.Empty, "確認");
             } else {
-                GameCenterControl.Instance.ShowAchivement();
+                GameCenterControl.Instance.ShowAchievement();
             }
         break;
         case BUTTON.GAMECENTER:

@@ -64,11 +64,11 @@ public class PlaceManager : MonoBehaviour {
 								infoStr += "p" + string.Format("{0:000}", parts) + "\t";
 							}
 							// Scale ×10 is truncated, e.g. 0.45 gives 4.
-							int	px = (int)(srhTrans.localScale.x * 10);
+							int	scl = (int)(srhTrans.localScale.x * 10);
 							if (xmlLog){
-								infoStr += px + ",";
+								infoStr += scl + ",";
 							}else{
-								infoStr += px + "\t";
+								infoStr += scl + "\t";
 							}
 							// Depth step from z, truncated, e.g. z = 5 gives 7.
 							int	pz = (int)((19 - srhTrans.position.z)/2);

@@ -188,12 +188,12 @@ public class RankManager : MonoBehaviour {
 	}
 
 	public int getClearScenario(){
-		int clear_scan = 0;
+		int clear_scenario = 0;
 		if(gameInit.story_all > 0){
 			int stage_all = getCheckStage();
 			// Integer division already floors, so 17 ranked stages over 8 per story give 2.
-			clear_scan = Mathf.FloorToInt(stage_all/gameInit.story_all);
+			clear_scenario = Mathf.FloorToInt(stage_all/gameInit.story_all);
 		}
-		return clear_scan;
+		return clear_scenario;
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Pages through story text. A button press is held in is_trigger and handled in TRIGGER. The first
-/// page appears after STARL_INTERVAL (0.5s) in START.
+/// page appears after START_INTERVAL (0.5s) in START.
 /// </summary>
 public class StoryScroll : MonoBehaviour {
 	public enum BUTTON{
@@ -31,7 +31,7 @@ public class StoryScroll : MonoBehaviour {
 	/// <summary>
 	/// This is static, so a change affects every instance.
 	/// </summary>
-	public static float STARL_INTERVAL = 0.5f;
+	public static float START_INTERVAL = 0.5f;
 	private bool	next_scene = false;
 
 	// コントローラのインスタンス取得
@@ -109,7 +109,7 @@ public class StoryScroll : MonoBehaviour {
 		// ステップ毎の処理
 		switch(step){
 		case STEP.START:
-			if(step_timer < STARL_INTERVAL){
+			if(step_timer < START_INTERVAL){
 				step_timer += Time.deltaTime;
 			}else{
 				mess_control.viewMessage(MessageControl.SCROLL.PLAY);

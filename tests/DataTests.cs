@@ -16,7 +16,7 @@ public class DataTests : GameTest
 		Assert.All(init.rankList.Concat(init.rankMess1).Concat(init.rankMess2).Concat(init.rankText1).Concat(init.rankText2),
 		           text => Assert.False(string.IsNullOrEmpty(text)));
 		Assert.NotNull(init.pieceName[1]);
-		Assert.Equal(new[] { "achievement_scene1", "achievement_scene2", "achievement_end1", "achievement_all" }, Data.getAchiecementIds());
+		Assert.Equal(new[] { "achievement_scene1", "achievement_scene2", "achievement_end1", "achievement_all" }, Data.getAchievementIds());
 	}
 
 	[Fact]
