@@ -59,7 +59,7 @@ public class ButtonControl : MonoBehaviour {
             is_trigger = false;
             step_timer = 0.0f;
             step    = STEP.IDLE;
-            next_step = STEP.NONE;;
+            next_step = STEP.NONE;
             is_disable = false;
             return;
         }

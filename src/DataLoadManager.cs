@@ -345,7 +345,7 @@ public class DataLoadManager : MonoBehaviour {
 		int clear_count   = int.Parse (xmlNode.SelectSingleNode ("searchMax").InnerText);
 		// Splits clear_count targets into rounds of roll_count. For example, 7 targets with 3 per
 		// round gives 3 rounds: 3, 3 and 1.
-		story.round_all   = Mathf.CeilToInt((float)clear_count/(float)roll_count);
+		story.round_all   = Mathf.CeilToInt((float)clear_count/roll_count);
 		story.round_now   = 1;
 		//ノイズのシェイク
 		string[] otherNo0 = explode<string> (otherStr0);

@@ -68,31 +68,26 @@ public class FirstFinalControl : MonoBehaviour {
 		share_mess += "Rank:";
 		// Each label is appended first, then the value, so the shared text and the on-screen field
 		// use the same string.
-		string work = share_mess;
-
 		string work_str = rank_control.getTotalRank();
 		txt.FindChild("rank").GetComponent<TextMesh>().text = work_str;
-		share_mess = work + work_str;
+		share_mess += work_str;
 
 		share_mess += "、Time:";
-		work = share_mess;
 		work_str = TimeControl.timeToString(rank_control.getTotalTime());
 		txt.FindChild("time").GetComponent<TextMesh>().text = work_str;
-		share_mess = work + work_str;
+		share_mess += work_str;
 
 		share_mess += "、Score:";
-		work = share_mess;
 		// "{00000}" is placeholder 0 with no format, so the number is written without zero
 		// padding.
 		work_str = string.Format("{00000}", rank_control.getTotalPoint());
 		txt.FindChild("score").GetComponent<TextMesh>().text = work_str;
-		share_mess = work + work_str;
+		share_mess += work_str;
 
 		share_mess += "、Combo:";
-		work = share_mess;
 		work_str = string.Format(" × {000}", rank_control.getTotalCombo());
 		txt.FindChild("combo").GetComponent<TextMesh>().text = work_str;
-		share_mess = work + work_str;
+		share_mess += work_str;
 
 		//合言葉は残さない
 		view.FindChild("Objects").gameObject.SetActive(false);

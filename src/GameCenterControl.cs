@@ -146,7 +146,7 @@ public class GameCenterControl : SingletonMonoBehaviour<GameCenterControl> {
 
 		// Worked example: step 3 of stepmax 4 reports 75 percent. A zero stepmax becomes 100
 		// first, so the division never divides by zero.
-		float percentStep = ( ((float)step/ (float)stepmax) * 100 );
+		float percentStep = ( (step / stepmax) * 100 );
 		Social.ReportProgress(achievementId, percentStep, (bool success) => 
 		{
 		});

@@ -304,30 +304,26 @@ public class GameControl : MonoBehaviour {
 			totalComboMax = totalComboMaxCount;
 		}
 		share_mess += "Rank:";
-		string work = share_mess;
 
 		string work_str = data_control.getRank(totalTime, totalScore, totalCombo, totalComboMax);
 		txt.FindChild("rank").GetComponent<TextMesh>().text = work_str;
-		share_mess = work + work_str;
+		share_mess += work_str;
 
 		share_mess += "、Time:";
-		work = share_mess;
 		work_str = time_control.getNowTimerToString(true, totalTime);
 		txt.FindChild("time").GetComponent<TextMesh>().text = work_str;
-		share_mess = work + work_str;
+		share_mess += work_str;
 
 		share_mess += "、Score:";
-		work = share_mess;
 		// "{00000}" is placeholder 0 with no format, so there is no zero padding.
 		work_str = string.Format("{00000}", totalScore);
 		txt.FindChild("score").GetComponent<TextMesh>().text = work_str;
-		share_mess = work + work_str;
+		share_mess += work_str;
 
 		share_mess += "、Combo:";
-		work = share_mess;
 		work_str = string.Format(" × {000}", totalCombo);
 		txt.FindChild("combo").GetComponent<TextMesh>().text = work_str;
-		share_mess = work + work_str;
+		share_mess += work_str;
 
 		txt.FindChild("mess").GetComponent<TextMesh>().text = data_control.getRankMess();
 

@@ -1111,12 +1111,12 @@ public class GlobalDataControl : MonoBehaviour
     public string getEndingAddMessage()
     {
         int type = rankMessCHType ? 0 : 1;
-        if (story.clearAddMess[(type)] != string.Empty)
+        if (story.clearAddMess[type] != string.Empty)
         {
             // A literal backslash-n in the data is turned into a real newline.
             string[] lb = new string[] { "\\n" };
             string br = "\n";
-            return MessageControl.messageCat(story.clearAddMess[(type)], lb, br, MessageControl.LINE_MAX);
+            return MessageControl.messageCat(story.clearAddMess[type], lb, br, MessageControl.LINE_MAX);
         }
         else
         {

@@ -285,11 +285,10 @@ public class PlayControl : MonoBehaviour {
 		piece_get      = 0;
 		// round_now is 1-based.
 		piece_srh      = data_control.story.search_list[data_control.story.round_now - 1].Length;
-		piece_srh_list = new int[piece_srh];
 		piecePrefab_srh = new Transform[piece_srh];
 
 		// 次のラウンドの探し物リストをコピー
-		piece_srh_list = (int[])data_control.story.search_list.GetValue(data_control.story.round_now - 1);
+		piece_srh_list = data_control.story.search_list[data_control.story.round_now - 1];
 		
 		// 探すべきパーツの描画＆コントローラの生成
 		for(int i = 0; i < piece_srh; i ++){

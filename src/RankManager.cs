@@ -42,7 +42,7 @@ public class RankManager : MonoBehaviour {
 		}
 		float point_per = 100;
 		if(baseParam.point > 0){
-			point_per = Mathf.Ceil((float)point/(float)baseParam.point*100f);
+			point_per = Mathf.Ceil((float)point/baseParam.point*100f);
 		}
 		if(point_per > 100){
 			point_per = 100;
@@ -50,7 +50,7 @@ public class RankManager : MonoBehaviour {
 		float combo_per = 100;
 		if(baseParam.combo > 0){
 			// Uses combomax, not combo, against the base; base 20, max 15 gives 75.
-			combo_per = Mathf.Ceil((float)combomax/(float)baseParam.combo*100);
+			combo_per = Mathf.Ceil((float)combomax/baseParam.combo*100);
 		}
 		if(combo_per > 100){
 			combo_per = 100;
