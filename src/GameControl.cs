@@ -368,14 +368,15 @@ public class GameControl : MonoBehaviour {
 
 	//制限時間の設定
 	private void setTimeOver(){
-		// story_now is 1-based. A limit of 1 s or less counts as no limit and becomes 3600 s.
+		// story_now is 1-based. A limit of 1 s or less counts as no limit and becomes the longest
+		// timer, TIMER_SECOND_MAX.
 		if (data_control.story.rankBase[data_control.story.story_now-1].time > 1f)
 		{
 			time_control.startTimer(data_control.story.rankBase[data_control.story.story_now-1].time);
 		}
 		else
 		{
-			time_control.startTimer(3600f);
+			time_control.startTimer(TimeControl.TIMER_SECOND_MAX);
 		}
 	}
 

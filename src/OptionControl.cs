@@ -226,8 +226,8 @@ public class OptionControl : SingletonMonoBehaviour<OptionControl>
     }
 
     int getOpenModeIndex(BUTTON mode) {
-        // HOME (3) gives 0, INIT (4) gives 1, EXIT (5) gives 2.
-        return (int)mode - 3;
+        // HOME gives 0, INIT gives 1, EXIT gives 2.
+        return (int)mode - (int)BUTTON.HOME;
     }
 
     private void setButton(GameObject obj, BUTTON btn, bool pos=false) {

@@ -117,8 +117,8 @@ public class PlayControl : MonoBehaviour {
 	}
 	
 	void Start () {
-		// Id 2 is BUTTON.BACK, so a tap on the background counts as a miss, not a piece.
-		backGround.GetComponent<ButtonControl>().setButton(getTriggerStatusWrapper, setButtonTriggerPosWrapper, 2);
+		// A tap on the background counts as a miss, not a piece.
+		backGround.GetComponent<ButtonControl>().setButton(getTriggerStatusWrapper, setButtonTriggerPosWrapper, (int)BUTTON.BACK);
 	}
 
 	void Update () {

@@ -59,9 +59,9 @@ public class RankManager : MonoBehaviour {
 		// Average of the three shares rounded up: 25, 80 and 75 give ceil(60) = 60.
 		int rank_per = Mathf.CeilToInt((time_per+point_per+combo_per)/3);
 
-		int rank = 5;
+		int rank = gameInit.rankAll;
 		// rankRange is read in order and the first entry exceeded wins, so it must run from
-		// highest to lowest; a score that beats none stays at rank 5.
+		// highest to lowest; a score that beats none stays at the lowest rank.
 		for(int j=0; j<gameInit.rankRange.Length; j++){
 			if(rank_per > gameInit.rankRange[j]){
 				rank = j+1;
