@@ -22,7 +22,7 @@ public class PieceControl : MonoBehaviour {
     /// Speeds are world units per second; distances are in the space posChgCallBack returns.
     /// </summary>
     static bool IS_ENABLE_GRAB_OFFSET = true;
-    static float SNAP_SPEED_MIN = 0.59999996f;
+    static float SNAP_SPEED_MIN = 0.01f * 60;
     static float SNAP_SPEED_MAX = 48;
     static float FLICK_DISTANCE = 0.000001f;
 
