@@ -312,7 +312,7 @@ public class DataLoadManager : MonoBehaviour {
 		story.item = new GlobalDataControl.STORY_ITEM[nodes.Count];
 		string searchStr = xmlNode.SelectSingleNode ("search").InnerText;
 		string[] search = explode<string> (searchStr);
-		string otherStr0 = string.Empty;
+		string otherStr = string.Empty;
 		count = 0;
 		foreach (XmlNode node in nodes) {
 			string[] i = explode<string>(node.InnerText);
@@ -321,10 +321,10 @@ public class DataLoadManager : MonoBehaviour {
 			story.item[count].id 		= int.Parse(val);
 			//検索されていないものを抜き出し
 			if(!this.compare<string>(ref search, ref val)){
-				if(otherStr0 != string.Empty){
-					otherStr0 +=",";
+				if(otherStr != string.Empty){
+					otherStr +=",";
 				}
-				otherStr0+=val;
+				otherStr+=val;
 			}
 			//トランスフォーム
 			story.item[count].light	= float.Parse(i[2])/100;
@@ -348,18 +348,18 @@ public class DataLoadManager : MonoBehaviour {
 		story.round_all   = Mathf.CeilToInt((float)clear_count/roll_count);
 		story.round_now   = 1;
 		//ノイズのシェイク
-		string[] otherNo0 = explode<string> (otherStr0);
-		this.shuffle<string>(ref otherNo0);
+		string[] otherNo = explode<string> (otherStr);
+		this.shuffle<string>(ref otherNo);
 		//lastDataセット
-		string lastStr0 = searchStr;
+		string lastStr = searchStr;
 		// Pads the search ids with shuffled fillers up to clear_count. This needs at least
-		// clear_count minus the search count non-search items, or indexing throws. If otherStr0 is
+		// clear_count minus the search count non-search items, or indexing throws. If otherStr is
 		// empty, explode yields one empty id.
 		for(int i=0;i<clear_count-search.Length;i++){
-			lastStr0+= ","+otherNo0[i];
+			lastStr+= ","+otherNo[i];
 		}
 		// Every id in the search list and every filler must parse as an int here.
-		int[] lastData = explode<int>(lastStr0);
+		int[] lastData = explode<int>(lastStr);
 		this.shuffle<int>(ref lastData);
 		//１～３回のシャッフル用意
 		story.search_list = new int[story.round_all][];

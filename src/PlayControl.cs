@@ -187,8 +187,8 @@ public class PlayControl : MonoBehaviour {
 
 	private void setTouchEffect(){
 		// mousePos is the world position of the accepted tap; a refused press leaves it.
-		GameObject	efe01_obj = Object.Instantiate (effe01_prefab) as GameObject;
-		Effect_01	effe01 = efe01_obj.GetComponent<Effect_01>();
+		GameObject	effe01_obj = Object.Instantiate (effe01_prefab) as GameObject;
+		Effect_01	effe01 = effe01_obj.GetComponent<Effect_01>();
 		effe01.startPointer (mousePos.x, mousePos.y);
 	}
 
